@@ -7,6 +7,6 @@ public class ActiveIngredientsInit : IModApi
     {
         Log.Out(" Loading Patch: " + GetType().ToString());
         // Applies every Harmony patch in this assembly when the mod loads.
-        Harmony.CreateAndPatchAll(Assembly.GetExecutingAssembly());
+        new Harmony("ActiveIngredients").PatchAll(Assembly.GetExecutingAssembly());
     }
 }
