@@ -145,12 +145,12 @@ public class ActiveIngredients__XUiC_CraftingInfoWindow__Update
                 // Is not?  Force a recipe update with the target recipe, in the hopes it is filtered back in
                 if (!found)
                 {
-                    // Filters the list by the recipe's name, then selects the first entry from the
-                    // array captured before the refresh. The search box is cleared afterwards so
-                    // the forced filter is not left visible.
+                    // Filters the list by the recipe's name, then selects the entry that now holds
+                    // that recipe. The search box is cleared afterwards so the forced filter is not
+                    // left visible.
                     XUiC_IngredientEntryOverlay.UpdateRecipeList(___recipeList, recipe.GetName());
                     ___recipeList.Update(0);
-                    ___recipeList.SelectedEntry = children[0];
+                    ___recipeList.SelectedEntry = System.Array.Find(children, x => ReferenceEquals(x.Recipe, recipe));
                     Traverse.Create(___recipeList).Field("txtInput").GetValue<XUiC_TextInput>().Text = "";
                 }
                 

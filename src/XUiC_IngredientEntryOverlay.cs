@@ -88,7 +88,7 @@ public class XUiC_IngredientEntryOverlay : XUiController
                     {
                         UpdateRecipeList(list, ingredientEntry.Ingredient.itemValue.ItemClass.Name);
                         list.Update(0);
-                        list.SelectedEntry = list.GetChildByType<XUiC_RecipeEntry>();
+                        list.SelectedEntry = System.Array.Find(list.GetChildrenByType<XUiC_RecipeEntry>(), x => x.Recipe?.GetName() == ingredientEntry.Ingredient.itemValue.ItemClass.Name);
                     }
                 }
             }

@@ -86,6 +86,9 @@ public class ActiveIngredientsTests
         Assert.Equal(new[] { "plank" }, Listed);
         Assert.Equal("wood", game.list.txtInput.Text);
         Assert.Equal("", ActiveIngredients.textDispatch);
+
+        Run("click 1");
+        Assert.Equal("wood", Shown);
     }
 
     [Fact]
@@ -127,9 +130,9 @@ public class ActiveIngredientsTests
     [Fact]
     public void BackFiltersByNameWhereNotListed()
     {
-        Run("select woodFrame", "search nail", "select nail", "mouse 4");
-        Assert.Equal("woodFrame", Shown);
-        Assert.Equal(new[] { "woodFrame" }, Listed);
+        Run("select wood", "search nail", "select nail", "mouse 4");
+        Assert.Equal("wood", Shown);
+        Assert.Equal(new[] { "woodFrame", "wood" }, Listed);
         Assert.Equal("", game.list.txtInput.Text);
     }
 
