@@ -104,7 +104,7 @@ public class ActiveIngredients__XUiC_CraftingInfoWindow__Update
                     history.Add(recipeBeforeUpdate);
                     // Drops the oldest entry so the history holds at most 10 recipes. The 11th
                     // push removes index 0.
-                    if (history.Count > 10)
+                    if (history.Count > ActiveIngredients__CraftingHistoryManager.MaxHistorySize)
                     {
                         // This is O(n), which may not be ideal, but the number of elements will always be quite small at 10
                         history.RemoveAt(0);
